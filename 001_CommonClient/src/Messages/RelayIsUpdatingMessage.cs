@@ -1,0 +1,38 @@
+using System;
+
+namespace Common.Client.Messages
+{
+    public class RelayIsUpdatingMessage : GenericMessage
+    {
+        public RelayIsUpdatingMessage()
+        {
+
+        }
+
+        public override MessageType Type => MessageType.RelayIsUpdating;
+
+        public override byte[] GetRawMessage()
+        {
+            // Message type number (1 byte - low)
+            // Message type number (1 byte - high)
+            // Message length (4 bytes - low)
+
+            int totalLength = 1 + 1 + 4;
+            var buffer = new byte[totalLength];
+
+            buffer[1] = 71;
+
+            // Total bytes
+            Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);
+
+            return buffer;
+        }
+
+        public static GenericMessage GetMessage(byte[] message)
+        {
+            var relayIsUpdatingMessage = new RelayIsUpdatingMessage();
+
+            return relayIsUpdatingMessage;
+        }
+    }
+}
