@@ -115,7 +115,7 @@ namespace Common.Client
                 }
             }
             FileIniDataParser parser = new FileIniDataParser();
-            return parser.ReadFile(filePath);
+            return parser.ReadFile(filePath, System.Text.Encoding.UTF8);
         }
         /**
          * Get the translated content for the section + name key

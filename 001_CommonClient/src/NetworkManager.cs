@@ -124,6 +124,8 @@ namespace Common.Client
             if (!isWakingOnLan || isWolFirstAttempt) // Dot not display connect message when trying to connect to a Sleeping computer
                 chatMessageDisplayer.DisplayChatMessage(Lang.Translate("V1", "System"), Lang.Translate("V1", "ConnectedToRelayServer"), false);
 
+            // Set before the room user list request below, which SendMessage drops otherwise
+            isListening = true;
             if (ConnectionInfo.ConnectionRole.Viewer.Equals(info.Role) && (!isWakingOnLan || isWolFirstAttempt))
             {
                 statusMessageDisplayer.DisplayStatusMessage(Lang.Translate("V1", "PleaseWaitUntilAScreenIsShared"), null);
@@ -132,7 +134,6 @@ namespace Common.Client
                 SendMessage(loginMessage);
             }
 
-            isListening = true;
             // listening thread
             relayListener = new Thread(() => { Listen(); })
             {

@@ -1,0 +1,6 @@
+namespace Common.Client.Helpers
+{
+    public class FileUploadHelper
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Client.Interfaces
+{
+    public interface IDisplayChatMessage
+    {
+        void DisplayChatMessage(string username, string message, bool isOwnMessage);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Client.Interfaces
+{
+    public interface IFingerprintHelper
+    {
+        string Get(bool withUsername);
+    }
+}

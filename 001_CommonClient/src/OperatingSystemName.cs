@@ -1,0 +1,8 @@
+namespace Common.Client
+{
+    public enum OperatingSystemName : byte
+    {
+        Windows,
+        MacOs
+    }
+}
