@@ -56,6 +56,8 @@ namespace Common.Client.Messages
                     return GetRoomUsernamesMessage.GetMessage(message);
                 case MessageType.Fragment:
                     return FragmentMessage.GetMessage(message);
+                case MessageType.SharerMouse:
+                    return SharerMouseMessage.GetMessage(message);
                 case MessageType.RelayIsUpdating:
                     return RelayIsUpdatingMessage.GetMessage(message);
                 case MessageType.P2PWillDisconnect:

@@ -17,6 +17,7 @@ namespace Common.Client.Messages
         SwitchToDirectConnection = 30,
         GetRoomUsernames = 31,
         Fragment = 32,
+        SharerMouse = 33,
         RelayIsUpdating = 71,
         P2PWillDisconnect = 103
     }

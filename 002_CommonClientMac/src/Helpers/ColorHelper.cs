@@ -7,8 +7,8 @@ namespace Common.Client.Mac.Helpers
     {
         public static NSColor ConvertToNSColor(ArgbColor argbColor)
         {
-            // Channels are passed as stored in ArgbColor, with no division by 255.
-            return NSColor.FromCalibratedRgba(argbColor.Red, argbColor.Green, argbColor.Blue, argbColor.Alpha);
+            // Each channel from 0–255 is scaled to the 0.0–1.0 range NSColor takes.
+            return NSColor.FromCalibratedRgba(argbColor.Red / 255f, argbColor.Green / 255f, argbColor.Blue / 255f, argbColor.Alpha / 255f);
         }
 
         public static ArgbColor ConvertToArgbColor(NSColor nsColor)

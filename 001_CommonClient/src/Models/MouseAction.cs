@@ -1,0 +1,6 @@
+namespace Common.Client.Models
+{
+    public enum MouseAction
+    {
+    }
+}

@@ -1,0 +1,182 @@
+// Stand-in for macOS's CoreGraphics, not the platform itself: only the types and members that
+// Common.Client.Mac calls. Images are plain 32-bit pixel buffers, rows from the top, and drawing
+// copies pixels scaled to the nearest one, with the origin at the bottom left.
+using System;
+using System.Runtime.InteropServices;
+using Foundation;
+
+namespace CoreGraphics
+{
+    public struct CGPoint
+    {
+        public double X;
+        public double Y;
+
+        public CGPoint(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+
+    public struct CGSize
+    {
+        public double Width;
+        public double Height;
+
+        public CGSize(double width, double height)
+        {
+            Width = width;
+            Height = height;
+        }
+    }
+
+    public struct CGRect
+    {
+        public double X;
+        public double Y;
+        public double Width;
+        public double Height;
+
+        public CGRect(double x, double y, double width, double height)
+        {
+            X = x;
+            Y = y;
+            Width = width;
+            Height = height;
+        }
+
+        public CGRect(CGPoint location, CGSize size) : this(location.X, location.Y, size.Width, size.Height)
+        {
+        }
+
+        public double Left => X;
+        public double Top => Y;
+
+        public bool Contains(CGPoint point)
+        {
+            return point.X >= X && point.X < X + Width && point.Y >= Y && point.Y < Y + Height;
+        }
+
+        public static explicit operator CGRect(System.Drawing.Rectangle rectangle)
+        {
+            return new CGRect(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
+        }
+    }
+
+    public class CGColorSpace
+    {
+    }
+
+    public enum CGBitmapFlags
+    {
+        None
+    }
+
+    public enum CGInterpolationQuality
+    {
+        High
+    }
+
+    public class CGImage
+    {
+        public int Width { get; }
+        public int Height { get; }
+        public int BitsPerComponent { get; } = 8;
+        public int BitsPerPixel { get; } = 32;
+        public CGColorSpace ColorSpace { get; } = new CGColorSpace();
+        public CGBitmapFlags BitmapInfo => CGBitmapFlags.None;
+        /// <summary>
+        /// Width * Height pixels of 4 bytes, rows from the top.
+        /// </summary>
+        public byte[] Pixels { get; }
+
+        public CGImage(int width, int height, byte[] pixels)
+        {
+            Width = width;
+            Height = height;
+            Pixels = pixels;
+        }
+
+        /// <summary>
+        /// A native image: nothing native is reached here, so it holds no pixels.
+        /// </summary>
+        public CGImage(IntPtr handle) : this(0, 0, new byte[0])
+        {
+        }
+
+        public CGDataProvider DataProvider => new CGDataProvider(Pixels);
+    }
+
+    public class CGDataProvider
+    {
+        private readonly byte[] pixels;
+
+        public CGDataProvider(byte[] pixels)
+        {
+            this.pixels = pixels;
+        }
+
+        /// <summary>
+        /// The copy lives in unmanaged memory, which this stand-in never frees.
+        /// </summary>
+        public NSData CopyData()
+        {
+            IntPtr bytes = Marshal.AllocHGlobal(Math.Max(pixels.Length, 1));
+            Marshal.Copy(pixels, 0, bytes, pixels.Length);
+            return new NSData(bytes);
+        }
+    }
+
+    public class CGBitmapContext : IDisposable
+    {
+        private readonly int width;
+        private readonly int height;
+        private readonly byte[] pixels;
+
+        public CGInterpolationQuality InterpolationQuality { get; set; }
+
+        public CGBitmapContext(IntPtr data, int width, int height, int bitsPerComponent, int bytesPerRow, CGColorSpace colorSpace, CGBitmapFlags bitmapInfo)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new byte[width * height * 4];
+            if (data != IntPtr.Zero)
+            {
+                Marshal.Copy(data, pixels, 0, pixels.Length);
+            }
+        }
+
+        /// <summary>
+        /// Copies the image scaled into rect, taking for each pixel the nearest one of the image.
+        /// </summary>
+        public void DrawImage(CGRect rect, CGImage image)
+        {
+            for (int y = 0; y < height; y++)
+            {
+                // Rect coordinates count from the bottom, buffer rows from the top
+                double fromBottom = height - y - 0.5;
+                for (int x = 0; x < width; x++)
+                {
+                    var point = new CGPoint(x + 0.5, fromBottom);
+                    if (!rect.Contains(point))
+                    {
+                        continue;
+                    }
+                    int sourceX = (int)((point.X - rect.X) / rect.Width * image.Width);
+                    int sourceY = image.Height - 1 - (int)((point.Y - rect.Y) / rect.Height * image.Height);
+                    Buffer.BlockCopy(image.Pixels, (sourceY * image.Width + sourceX) * 4, pixels, (y * width + x) * 4, 4);
+                }
+            }
+        }
+
+        public CGImage ToImage()
+        {
+            return new CGImage(width, height, (byte[])pixels.Clone());
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for macOS's Foundation, not the platform itself: only the types and members that
+// Common.Client.Mac calls.
+using System;
+
+namespace Foundation
+{
+    public class NSData
+    {
+        public NSData(IntPtr bytes)
+        {
+            Bytes = bytes;
+        }
+
+        public IntPtr Bytes { get; }
+    }
+
+    public class NSNumber
+    {
+        public NSNumber(uint value)
+        {
+            UInt32Value = value;
+        }
+
+        public uint UInt32Value { get; }
+    }
+
+    public class NSUrl
+    {
+        private readonly string url;
+
+        public NSUrl(string url)
+        {
+            this.url = url;
+        }
+
+        public override string ToString()
+        {
+            return url;
+        }
+    }
+
+    public class NSAutoreleasePool : IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
+}
