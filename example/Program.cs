@@ -48,11 +48,18 @@ namespace Example
         /// <summary>
         /// Example remotesupport://host[:port]/role/room [display name]. As a sharer, each input
         /// line "x y" moves the pointer there; an empty line or the end of input leaves.
+        /// Example --check-update: checks for a newer version.
         /// </summary>
         public static int Main(string[] args)
         {
             // Shows the libraries' log, among it why a link does not parse
             log4net.Config.BasicConfigurator.Configure();
+            if (args.Length == 1 && args[0] == "--check-update")
+            {
+                bool isUpdateNeeded = Product.IsUpdateNeeded(out string latestVersion);
+                Console.WriteLine($"Current version {Product.CurrentVersion}, latest {latestVersion}, update needed: {isUpdateNeeded}, from {Product.DownloadUrl}");
+                return 0;
+            }
             if (!ConnectionInfo.TryParse(args, out ConnectionInfo info))
             {
                 Console.Error.WriteLine("Usage: Example remotesupport://host[:port]/role/room [display name]");
