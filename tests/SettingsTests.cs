@@ -1,9 +1,12 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using System.Text;
 using Common.Client.Helpers;
 using Common.Client.Messages;
 using Common.Client.Settings;
+using IniParser;
+using IniParser.Model;
 using Xunit;
 
 namespace Common.Client.Tests
@@ -100,6 +103,10 @@ namespace Common.Client.Tests
 
             GlobalSettings.Unattended.Password = "secret";
             Assert.True(GlobalSettings.Unattended.ValidatePassword("secret"));
+            // Nothing in global.ini decrypts it, and the key beside it is the user's alone
+            IniData file = new FileIniDataParser().ReadFile(GlobalSettings.FilePath, Encoding.Unicode);
+            Assert.ThrowsAny<CryptographicException>(() => SecretHelper.UnattendedPassword.DecryptString(file["Global"]["MachineId"], file["Unattended"]["Password"]));
+            Assert.Equal(UnixFileMode.UserRead | UnixFileMode.UserWrite, File.GetUnixFileMode(Path.Combine(folder, "secret.key")));
             Assert.False(GlobalSettings.Unattended.ValidatePassword("Secret"));
             Assert.False(GlobalSettings.Unattended.ValidatePassword(""));
 
@@ -108,7 +115,16 @@ namespace Common.Client.Tests
         }
 
         [Fact]
-        public void Passwords_DecryptOnlyUnderTheirMachineId()
+        public void PasswordSavedUnderMachineId_StillValidates()
+        {
+            File.WriteAllText(GlobalSettings.FilePath, "[Global]\nMachineId = m1\n[Unattended]\nEnable = yes\nPassword = " + SecretHelper.UnattendedPassword.EncryptString("m1", "secret"), Encoding.Unicode);
+            GlobalSettings.Reload();
+
+            Assert.True(GlobalSettings.Unattended.ValidatePassword("secret"));
+        }
+
+        [Fact]
+        public void Passwords_DecryptOnlyUnderTheirKey()
         {
             string cipher = SecretHelper.UnattendedPassword.EncryptString("machine-1", "secret");
 

@@ -18,20 +18,22 @@ namespace Common.Client.Tests
             Directory.CreateDirectory(Path.Combine(folder, "remotesupportv3", "macos"));
             File.WriteAllText(Path.Combine(folder, "remotesupportv3", "macos", "RemoteSupport-version.txt"), "3.2.0.0\r\n");
             new DownloadServer(new Uri(Environment.GetEnvironmentVariable("http_proxy")).Port, folder).Start();
+            // Beside the program, not in the working folder (see WorkingFolder)
+            string versionFile = Path.Combine(AppContext.BaseDirectory, "RemoteSupport-version.txt");
             try
             {
-                File.WriteAllText("RemoteSupport-version.txt", "3.1.9.9\n");
+                File.WriteAllText(versionFile, "3.1.9.9\n");
                 Assert.True(Product.IsUpdateNeeded(out latest));
                 Assert.Equal("3.2.0.0", latest);
 
-                File.WriteAllText("RemoteSupport-version.txt", "3.2.0.0");
+                File.WriteAllText(versionFile, "3.2.0.0");
                 Assert.False(Product.IsUpdateNeeded(out latest));
                 Assert.Equal("3.2.0.0", Product.CurrentVersion);
                 Assert.EndsWith("downloads.example/remotesupportv3/macos/MelvoVoRemoteSupportInstaller.dmg", Product.DownloadUrl);
             }
             finally
             {
-                File.Delete("RemoteSupport-version.txt");
+                File.Delete(versionFile);
                 Directory.Delete(folder, true);
             }
         }

@@ -15,6 +15,7 @@ namespace Common.Client
         static Dictionary<string, Lang> _langs;
         static IniData _defaultData;
         static IniData _langData;
+        static readonly String LangsPath = Path.Combine(AppContext.BaseDirectory, "langs");
 
         public String Name;
         public String Code;
@@ -32,10 +33,10 @@ namespace Common.Client
                 if (_langs == null)
                 {
                     _langs = new Dictionary<string, Lang>();
-                    // Find all langs in 'langs' directory
-                    if (Directory.Exists("langs"))
+                    // Find all langs in 'langs' directory, beside the program
+                    if (Directory.Exists(LangsPath))
                     {
-                        foreach (String path in Directory.GetFiles("langs", "lang.*.ini", SearchOption.TopDirectoryOnly))
+                        foreach (String path in Directory.GetFiles(LangsPath, "lang.*.ini", SearchOption.TopDirectoryOnly))
                         {
                             try
                             {
@@ -103,11 +104,11 @@ namespace Common.Client
         }
         static IniData _getData(String isoLanguageName)
         {
-            String filePath = Path.Combine("langs", "lang." + isoLanguageName + ".ini");
+            String filePath = Path.Combine(LangsPath, "lang." + isoLanguageName + ".ini");
             if (!File.Exists(filePath))
             {
                 // Use english as default if file not found
-                filePath = Path.Combine("langs", "lang.en.ini");
+                filePath = Path.Combine(LangsPath, "lang.en.ini");
                 // Return empty Data if even default english data not found
                 if (!File.Exists(filePath))
                 {

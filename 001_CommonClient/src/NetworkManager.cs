@@ -172,7 +172,8 @@ namespace Common.Client
             }
             lock (lockSend)
             {
-                if (Stream.CanWrite)
+                // Null when Disconnect has run since the isListening check
+                if (Stream?.CanWrite == true)
                 {
                     try
                     {

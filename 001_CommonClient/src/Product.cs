@@ -29,8 +29,8 @@ namespace Common.Client
 
         static Product()
         {
-            // Windows version info file
-            RemoteSupportVersionTextFilePath = Path.Combine(Environment.CurrentDirectory, "RemoteSupport-version.txt");
+            // Windows version info file, beside the program whatever the working directory
+            RemoteSupportVersionTextFilePath = Path.Combine(AppContext.BaseDirectory, "RemoteSupport-version.txt");
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using Common.Client.Helpers;
 using Common.Client.Messages;
@@ -22,6 +23,7 @@ namespace Common.Client.Settings
         public static string FilePath = Path.Combine(DirectoryPath, "global.ini");
         private static IniData Data;
         private static FileIniDataParser parser;
+        private static string secretKey;
         public static bool CanSave = true;
 
         static GlobalSettings()
@@ -36,15 +38,18 @@ namespace Common.Client.Settings
             if (string.IsNullOrEmpty(MachineId))
             {
                 // The setter saves at once. When CanSave is false, a new id is generated on every
-                // launch, and stored passwords encrypted under an earlier id no longer decrypt.
+                // launch.
                 MachineId = Password.Generate(64);
             }
         }
 
         /// <summary>
         /// Loads the defaults first, then merges the file over them. Keys missing from the file
-        /// keep their default values. If the file fails to parse, the error is logged and only the
-        /// defaults remain.
+        /// keep their default values. If the file fails to parse, the error is logged, only the
+        /// defaults remain and nothing is written over the file.
+        /// The key of the stored passwords is kept apart from global.ini, in secret.key beside it,
+        /// which only the user may read; it is made once, and lives in memory only when nothing is
+        /// saved.
         /// </summary>
         public static void Reload()
         {
@@ -53,6 +58,7 @@ namespace Common.Client.Settings
                 // Data is replaced before the CanSave check, so reloading always discards unsaved
                 // in-memory values.
                 Data = GetDefaultData();
+                secretKey = Password.Generate(64);
 
                 if (!CanSave)
                     return;
@@ -86,6 +92,19 @@ namespace Common.Client.Settings
                                 throw;
                             }
                         }
+
+                        string keyPath = Path.Combine(DirectoryPath, "secret.key");
+                        if (File.Exists(keyPath))
+                        {
+                            secretKey = File.ReadAllText(keyPath);
+                        }
+                        else
+                        {
+                            using (var writer = new StreamWriter(keyPath, new FileStreamOptions { Mode = FileMode.CreateNew, Access = FileAccess.Write, UnixCreateMode = UnixFileMode.UserRead | UnixFileMode.UserWrite }))
+                            {
+                                writer.Write(secretKey);
+                            }
+                        }
                     }
                     catch (Exception e)
                     {
@@ -97,6 +116,8 @@ namespace Common.Client.Settings
             catch (Exception e)
             {
                 log.Error("An error occurred while reloading global settings", e);
+                // The file is kept as it is for this run, rather than overwritten with the defaults
+                CanSave = false;
             }
         }
 
@@ -173,6 +194,22 @@ namespace Common.Client.Settings
             catch (Exception e)
             {
                 log.Error("An error occurred while saving global settings", e);
+            }
+        }
+
+        /// <summary>
+        /// Passwords saved before the key had a file of its own were encrypted under MachineId:
+        /// they still decrypt, and are encrypted under the key when next set.
+        /// </summary>
+        private static string Decrypt(string cipher)
+        {
+            try
+            {
+                return SecretHelper.UnattendedPassword.DecryptString(secretKey, cipher);
+            }
+            catch (CryptographicException)
+            {
+                return SecretHelper.UnattendedPassword.DecryptString(MachineId, cipher);
             }
         }
 
@@ -313,8 +350,7 @@ namespace Common.Client.Settings
         }
 
         /// <summary>
-        /// Encrypted with MachineId as the key. If MachineId changes, existing ciphertext no longer
-        /// matches it.
+        /// Encrypted under the key that Reload keeps apart from global.ini.
         /// </summary>
         public static string SharerPassword
         {
@@ -323,9 +359,9 @@ namespace Common.Client.Settings
                 string pwd = GetValue("Global", "SharerPassword");
                 if (string.IsNullOrEmpty(pwd))
                     return string.Empty;
-                return SecretHelper.UnattendedPassword.DecryptString(MachineId, pwd);
+                return Decrypt(pwd);
             }
-            set { Data["Global"]["SharerPassword"] = SecretHelper.UnattendedPassword.EncryptString(MachineId, value); Save(); }
+            set { Data["Global"]["SharerPassword"] = SecretHelper.UnattendedPassword.EncryptString(secretKey, value); Save(); }
         }
 
         public static bool EnableP2P
@@ -387,11 +423,11 @@ namespace Common.Client.Settings
                     if (string.IsNullOrEmpty(pwd))
                         return string.Empty;
 
-                    return SecretHelper.UnattendedPassword.DecryptString(MachineId, pwd);
+                    return Decrypt(pwd);
                 }
                 set
                 {
-                    Data["Unattended"]["Password"] = SecretHelper.UnattendedPassword.EncryptString(MachineId, value);
+                    Data["Unattended"]["Password"] = SecretHelper.UnattendedPassword.EncryptString(secretKey, value);
                     Save();
                 }
             }
