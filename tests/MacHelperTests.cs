@@ -112,6 +112,12 @@ namespace Common.Client.Tests
             Assert.True(IsCursorPixel(result, 17, 48));
             Assert.False(IsCursorPixel(result, 10, 60));
             Assert.False(IsCursorPixel(result, 10, 47));
+
+            // A capture whose rows are padded past its pixels keeps its layout
+            byte[] padded = new byte[80 * 416];
+            padded[5 * 416 + 90 * 4] = 0xFF;
+            result = ScreenshotCapture.AppendMouseCursor(new CGImage(100, 80, padded, 416));
+            Assert.Equal(0xFF, result.Pixels[(5 * 100 + 90) * 4]);
         }
 
         [Fact]
@@ -138,7 +144,7 @@ namespace Common.Client.Tests
         [Fact]
         public void GetFilePathWithoutPrefix_StripsOnlyFileScheme()
         {
-            Assert.Equal("/Users/me/My%20File.txt", PathHelper.GetFilePathWithoutPrefix(new NSUrl("file:///Users/me/My%20File.txt")));
+            Assert.Equal("/Users/me/My Filé.txt", PathHelper.GetFilePathWithoutPrefix(new NSUrl("file:///Users/me/My%20Fil%C3%A9.txt")));
             Assert.Equal("https://host/file", PathHelper.GetFilePathWithoutPrefix(new NSUrl("https://host/file")));
         }
     }

@@ -78,7 +78,7 @@ namespace CoreGraphics
         High
     }
 
-    public class CGImage
+    public class CGImage : IDisposable
     {
         public int Width { get; }
         public int Height { get; }
@@ -86,16 +86,22 @@ namespace CoreGraphics
         public int BitsPerPixel { get; } = 32;
         public CGColorSpace ColorSpace { get; } = new CGColorSpace();
         public CGBitmapFlags BitmapInfo => CGBitmapFlags.None;
+        public int BytesPerRow { get; }
         /// <summary>
-        /// Width * Height pixels of 4 bytes, rows from the top.
+        /// Height rows of BytesPerRow bytes from the top, each starting with Width pixels of 4 bytes.
         /// </summary>
         public byte[] Pixels { get; }
 
-        public CGImage(int width, int height, byte[] pixels)
+        public CGImage(int width, int height, byte[] pixels) : this(width, height, pixels, width * 4)
+        {
+        }
+
+        public CGImage(int width, int height, byte[] pixels, int bytesPerRow)
         {
             Width = width;
             Height = height;
             Pixels = pixels;
+            BytesPerRow = bytesPerRow;
         }
 
         /// <summary>
@@ -106,6 +112,13 @@ namespace CoreGraphics
         }
 
         public CGDataProvider DataProvider => new CGDataProvider(Pixels);
+
+        /// <summary>
+        /// The pixels are managed: nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class CGDataProvider
@@ -118,7 +131,7 @@ namespace CoreGraphics
         }
 
         /// <summary>
-        /// The copy lives in unmanaged memory, which this stand-in never frees.
+        /// The copy lives in unmanaged memory, freed when the NSData is disposed.
         /// </summary>
         public NSData CopyData()
         {
@@ -141,9 +154,9 @@ namespace CoreGraphics
             this.width = width;
             this.height = height;
             pixels = new byte[width * height * 4];
-            if (data != IntPtr.Zero)
+            for (int y = 0; data != IntPtr.Zero && y < height; y++)
             {
-                Marshal.Copy(data, pixels, 0, pixels.Length);
+                Marshal.Copy(data + y * bytesPerRow, pixels, y * width * 4, width * 4);
             }
         }
 
@@ -165,7 +178,7 @@ namespace CoreGraphics
                     }
                     int sourceX = (int)((point.X - rect.X) / rect.Width * image.Width);
                     int sourceY = image.Height - 1 - (int)((point.Y - rect.Y) / rect.Height * image.Height);
-                    Buffer.BlockCopy(image.Pixels, (sourceY * image.Width + sourceX) * 4, pixels, (y * width + x) * 4, 4);
+                    Buffer.BlockCopy(image.Pixels, sourceY * image.BytesPerRow + sourceX * 4, pixels, (y * width + x) * 4, 4);
                 }
             }
         }

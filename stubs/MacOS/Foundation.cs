@@ -1,10 +1,14 @@
 // Stand-in for macOS's Foundation, not the platform itself: only the types and members that
 // Common.Client.Mac calls.
 using System;
+using System.Runtime.InteropServices;
 
 namespace Foundation
 {
-    public class NSData
+    /// <summary>
+    /// Owns its bytes, allocated with Marshal.AllocHGlobal.
+    /// </summary>
+    public class NSData : IDisposable
     {
         public NSData(IntPtr bytes)
         {
@@ -12,6 +16,11 @@ namespace Foundation
         }
 
         public IntPtr Bytes { get; }
+
+        public void Dispose()
+        {
+            Marshal.FreeHGlobal(Bytes);
+        }
     }
 
     public class NSNumber

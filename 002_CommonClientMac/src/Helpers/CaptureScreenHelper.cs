@@ -22,9 +22,10 @@ namespace Common.Client.Mac.Helpers
         {
             this.screenCapturer = screenCapturer;
             this.screenChanged = screenChanged;
-            // One-shot timer that fires at once; each run reschedules itself, so captures never
-            // overlap.
-            captureTimer = new System.Threading.Timer(_ => CaptureScreenshot(), null, 0, Timeout.Infinite);
+            // One-shot timer, started once assigned so that its first run can reschedule it; each
+            // run reschedules itself, so captures never overlap.
+            captureTimer = new System.Threading.Timer(_ => CaptureScreenshot(), null, Timeout.Infinite, Timeout.Infinite);
+            captureTimer.Change(0, Timeout.Infinite);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -46,7 +47,7 @@ namespace Common.Client.Mac.Helpers
             }
             catch (Exception ex)
             {
-                Log.Error("An error occurred while capturing desktop", ex);
+                Log.Error(ex, "An error occurred while capturing desktop");
             }
             finally
             {

@@ -1,3 +1,4 @@
+using System;
 using Foundation;
 
 namespace Common.Client.Mac.Helpers
@@ -6,9 +7,9 @@ namespace Common.Client.Mac.Helpers
     {
         public static string GetFilePathWithoutPrefix(NSUrl filepath)
         {
-            // Only the scheme is stripped; percent-encoded characters such as %20 stay encoded.
+            // The scheme is stripped and percent-encoded characters such as %20 are decoded.
             return !filepath.ToString().StartsWith("file://")
-                ? filepath.ToString() : filepath.ToString().Replace("file://", "");
+                ? filepath.ToString() : Uri.UnescapeDataString(filepath.ToString().Replace("file://", ""));
         }
     }
 }

@@ -41,7 +41,9 @@ namespace Common.Client.Mac.Helpers
                     try
                     {
                         ctxt.DrawImage((CGRect)new System.Drawing.Rectangle(0,0,(int) size.Width, (int) size.Height), image);
-                        image = ctxt.ToImage();
+                        CGImage scaled = ctxt.ToImage();
+                        image.Dispose();
+                        image = scaled;
                     }
                     catch (Exception ex)
                     {
@@ -92,13 +94,14 @@ namespace Common.Client.Mac.Helpers
             var width = (int)cgimage.Width;
             var height = (int)cgimage.Height;
             var bitsPerComponent = (int)cgimage.BitsPerComponent;
-            var bytesPerPixel = (int)(cgimage.BitsPerPixel / bitsPerComponent);
-            var bytesPerRow = width * bytesPerPixel;
+            // A capture's rows may be padded past its pixels
+            var bytesPerRow = (int)cgimage.BytesPerRow;
 
             CGImage dataWithMouseCursor = null;
             // The context draws over a copy of the pixel data, so the source image is left
-            // unchanged.
-            using (CGBitmapContext ctxt = new CGBitmapContext(cgimage.DataProvider.CopyData().Bytes, width, height, bitsPerComponent,
+            // unchanged. The copy is kept until the context is done with it.
+            using (NSData data = cgimage.DataProvider.CopyData())
+            using (CGBitmapContext ctxt = new CGBitmapContext(data.Bytes, width, height, bitsPerComponent,
                        bytesPerRow, cgimage.ColorSpace, cgimage.BitmapInfo))
             {
                 try

@@ -32,7 +32,7 @@ namespace Common.Client.Mac.Models
                 var width = (int)cursorImage.Size.Width;
                 var height = (int)cursorImage.Size.Height;
                 var bitsPerComponent = (int)cursorImage.CGImage.BitsPerComponent;
-                var bytesPerPixel = (int)(cursorImage.CGImage.BitsPerPixel / bitsPerComponent);
+                var bytesPerPixel = (int)(cursorImage.CGImage.BitsPerPixel / 8);
                 var bytesPerRow = width * bytesPerPixel;
 
                 var cgrect = new CGRect(new CGPoint(0f, 0.0f), new CGSize(cursorImage.Size.Width, cursorImage.Size.Height));
