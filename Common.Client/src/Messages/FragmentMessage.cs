@@ -44,7 +44,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 4 + 4 + 4 + 4 + 64 + DataLength;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 32;
+            buffer[1] = (byte)MessageType.Fragment;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

@@ -38,7 +38,7 @@ namespace Common.Client.Messages
             }
 
             var buffer = new byte[totalLength];
-            buffer[1] = 31;
+            buffer[1] = (byte)MessageType.GetRoomUsernames;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

@@ -55,7 +55,7 @@ namespace Common.Client.Messages
             var totalLength = 98 + publicIpAddressLen.Length + privateIpAddressLen.Length;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 28;
+            buffer[1] = (byte)MessageType.PeerInfo;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

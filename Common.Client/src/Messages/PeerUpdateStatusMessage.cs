@@ -27,7 +27,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 1 + 16;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 29;
+            buffer[1] = (byte)MessageType.PeerUpdateStatus;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

@@ -20,7 +20,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 71;
+            buffer[1] = (byte)MessageType.RelayIsUpdating;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

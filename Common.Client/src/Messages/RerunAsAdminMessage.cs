@@ -56,7 +56,7 @@ namespace Common.Client.Messages
 
             int totalLength = 1 + 1 + 4 + 1 + 1 + 2 + 2 + 16 + usernamebytes.Length + passwordbytes.Length;
             var buffer = new byte[totalLength];
-            buffer[1] = 27;
+            buffer[1] = (byte)MessageType.RerunAsAdmin;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

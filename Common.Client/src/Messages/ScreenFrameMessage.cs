@@ -40,7 +40,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 8 + 1 + 8 + 8 + FrameLength;
             byte[] bytes = new byte[totalLength];
 
-            bytes[1] = 3;
+            bytes[1] = (byte)MessageType.ScreenFrame;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, bytes, 2, 4);

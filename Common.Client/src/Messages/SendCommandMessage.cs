@@ -40,7 +40,7 @@ namespace Common.Client.Messages
 
             var buffer = new byte[totalLength];
 
-            buffer[1] = 21;
+            buffer[1] = (byte)MessageType.SendCommand;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

@@ -48,7 +48,7 @@ namespace Common.Client.Messages
 
             int totalLength = 1 + 1 + 4 + 1 + 1 + 2 + 2 + 2 + 2 + 4 + displayNameBuffer.Length + roomIdBuffer.Length + machineUsernameBuffer.Length + machineFingerprintBuffer.Length;
             var buffer = new byte[totalLength];
-            buffer[1] = 1;
+            buffer[1] = (byte)MessageType.SharerConnection;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

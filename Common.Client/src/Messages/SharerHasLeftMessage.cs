@@ -28,7 +28,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 1;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 17;
+            buffer[1] = (byte)MessageType.SharerHasLeft;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

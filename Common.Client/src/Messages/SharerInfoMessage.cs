@@ -39,7 +39,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 1 + 1 + 2 + 16 + sharerInfoBuffer.Length + 1;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 12;
+            buffer[1] = (byte)MessageType.SharerInfo;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

@@ -35,7 +35,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 1 + 4 + 4;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 33;
+            buffer[1] = (byte)MessageType.SharerMouse;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

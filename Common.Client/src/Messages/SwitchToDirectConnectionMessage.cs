@@ -23,7 +23,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 1;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 30;
+            buffer[1] = (byte)MessageType.SwitchToDirectConnection;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);

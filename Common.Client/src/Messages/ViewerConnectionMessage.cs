@@ -45,7 +45,7 @@ namespace Common.Client.Messages
 
             byte[] rawMessage = new byte[messageLength];
             // Byte 0 stays zero.
-            rawMessage[1] = 23;
+            rawMessage[1] = (byte)MessageType.ViewerConnection;
             Buffer.BlockCopy(BitConverter.GetBytes((Int32)messageLength), 0, rawMessage, 2, 4);
             rawMessage[6] = 2;
 

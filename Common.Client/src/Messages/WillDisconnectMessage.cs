@@ -20,7 +20,7 @@ namespace Common.Client.Messages
             int totalLength = 1 + 1 + 4 + 1;
             var buffer = new byte[totalLength];
 
-            buffer[1] = 103;
+            buffer[1] = (byte)MessageType.P2PWillDisconnect;
 
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);
