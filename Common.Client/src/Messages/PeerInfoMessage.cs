@@ -47,12 +47,12 @@ namespace Common.Client.Messages
             // Client public IP address
             // Client private IP address        
 
-            var publicIpAddressLen = PublicIpAddress?.GetAddressBytes() ?? new byte[1];
+            var publicIpAddressBytes = PublicIpAddress?.GetAddressBytes() ?? new byte[1];
             var publicPortData = BitConverter.GetBytes(PublicPort);
-            var privateIpAddressLen = PrivateIpAddress.GetAddressBytes();
+            var privateIpAddressBytes = PrivateIpAddress.GetAddressBytes();
             var privatePortData = BitConverter.GetBytes(PrivatePort);
 
-            var totalLength = 98 + publicIpAddressLen.Length + privateIpAddressLen.Length;
+            var totalLength = 98 + publicIpAddressBytes.Length + privateIpAddressBytes.Length;
             var buffer = new byte[totalLength];
 
             buffer[1] = (byte)MessageType.PeerInfo;
@@ -60,19 +60,19 @@ namespace Common.Client.Messages
             // Total bytes
             Buffer.BlockCopy(BitConverter.GetBytes(totalLength), 0, buffer, 2, 4);
 
-            buffer[6] = (byte)(publicIpAddressLen.Length / 256);
-            buffer[7] = (byte)(publicIpAddressLen.Length % 256);
+            buffer[6] = (byte)(publicIpAddressBytes.Length / 256);
+            buffer[7] = (byte)(publicIpAddressBytes.Length % 256);
 
-            buffer[8] = (byte)(privateIpAddressLen.Length / 256);
-            buffer[9] = (byte)(privateIpAddressLen.Length % 256);
+            buffer[8] = (byte)(privateIpAddressBytes.Length / 256);
+            buffer[9] = (byte)(privateIpAddressBytes.Length % 256);
 
             Buffer.BlockCopy(publicPortData, 0, buffer, 10, 4);
             Buffer.BlockCopy(privatePortData, 0, buffer, 14, 4);
             Buffer.BlockCopy(ClientId.ToByteArray(), 0, buffer, 18, 16);
             Buffer.BlockCopy(Encoding.ASCII.GetBytes(EncryptionKey), 0, buffer, 34, 64);
 
-            Buffer.BlockCopy(publicIpAddressLen, 0, buffer, 98, publicIpAddressLen.Length);
-            Buffer.BlockCopy(privateIpAddressLen, 0, buffer, 98 + publicIpAddressLen.Length, privateIpAddressLen.Length);
+            Buffer.BlockCopy(publicIpAddressBytes, 0, buffer, 98, publicIpAddressBytes.Length);
+            Buffer.BlockCopy(privateIpAddressBytes, 0, buffer, 98 + publicIpAddressBytes.Length, privateIpAddressBytes.Length);
 
             return buffer;
         }

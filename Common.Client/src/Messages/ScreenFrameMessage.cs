@@ -6,7 +6,7 @@ namespace Common.Client.Messages
     public class ScreenFrameMessage : GenericMessage
     {
         public int FrameLength { get; private set; }
-        public System.DateTime SentTime { get; private set; }
+        public DateTime SentTime { get; private set; }
         public byte[] Data { get; private set; }
         public bool IsKeyFrame { get; private set; }
         public long KeyFrameId { get; private set; } = 0;

@@ -52,7 +52,7 @@ namespace Common.Client.Messages
             Buffer.BlockCopy(ViewerClientId.ToByteArray(), 0, buffer, 10, 16);
 
             Buffer.BlockCopy(sharerInfoBuffer, 0, buffer, 26, sharerInfoBuffer.Length);
-            buffer[(26 + sharerInfoBuffer.Length)] = (byte)OperatingSystem;
+            buffer[26 + sharerInfoBuffer.Length] = (byte)OperatingSystem;
 
             return buffer;
         }
@@ -68,7 +68,7 @@ namespace Common.Client.Messages
 
             int sharerInfoMessageLength = message[8] * 256 + message[9];
             string sharerInfo = Encoding.UTF8.GetString(message, 26, sharerInfoMessageLength);
-            var operatingSystem = (OperatingSystemName)message[(26 + sharerInfoMessageLength)];
+            var operatingSystem = (OperatingSystemName)message[26 + sharerInfoMessageLength];
 
             var sharerInfoMessage = new SharerInfoMessage((SharerInfoMessageType)type, viewerClientId, sharerInfo, isSystemHelperConnected, operatingSystem);
 

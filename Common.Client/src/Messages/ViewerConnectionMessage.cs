@@ -46,7 +46,7 @@ namespace Common.Client.Messages
             byte[] rawMessage = new byte[messageLength];
             // Byte 0 stays zero.
             rawMessage[1] = (byte)MessageType.ViewerConnection;
-            Buffer.BlockCopy(BitConverter.GetBytes((Int32)messageLength), 0, rawMessage, 2, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(messageLength), 0, rawMessage, 2, 4);
             rawMessage[6] = 2;
 
             // Each length is two bytes, high byte first, so it holds 0 to 65535; 300 is written as
@@ -89,7 +89,7 @@ namespace Common.Client.Messages
                 throw new ArgumentException("Message is too short.", nameof(message));
             }
 
-            int userIdLength = BitConverter.ToInt32(message, 18);
+            int userId = BitConverter.ToInt32(message, 18);
             int roomIdLength = message[7] * 256 + message[8];
             int usernameLength = message[9] * 256 + message[10];
             int computerNameLength = message[11] * 256 + message[12];
@@ -110,7 +110,7 @@ namespace Common.Client.Messages
             string machineId = Encoding.UTF8.GetString(message, 22 + roomIdLength + usernameLength + computerNameLength + passwordLength, machineIdLength);
             byte role = message[17];
 
-            return new ViewerConnectionMessage(roomId.ToString(), username, userIdLength, machineId, computerName, password, role);
+            return new ViewerConnectionMessage(roomId, username, userId, machineId, computerName, password, role);
         }
 
         /// <summary>
