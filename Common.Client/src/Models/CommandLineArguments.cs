@@ -77,7 +77,7 @@ namespace Common.Client.Models
                         if (args.Length <= i + 1)
                             continue;
                         string passwordValue = args[i + 1];
-                        if (passwordValue == null || string.IsNullOrEmpty(passwordValue))
+                        if (string.IsNullOrEmpty(passwordValue))
                             continue;
                         UnattendedPassword = passwordValue;
                         // Skips the value just consumed so it is not read as a switch.
@@ -87,10 +87,10 @@ namespace Common.Client.Models
                     case "/computer-name":
                         if (args.Length <= i + 1)
                             continue;
-                        string cptrNmValue = args[i + 1];
-                        if (cptrNmValue == null || string.IsNullOrEmpty(cptrNmValue))
+                        string computerNameValue = args[i + 1];
+                        if (string.IsNullOrEmpty(computerNameValue))
                             continue;
-                        ComputerName = cptrNmValue;
+                        ComputerName = computerNameValue;
                         ++i;
                         IsClientConfiguration = true;
                         break;
@@ -98,7 +98,7 @@ namespace Common.Client.Models
                         if (args.Length <= i + 1)
                             continue;
                         string ownerValue = args[i + 1];
-                        if (ownerValue == null || string.IsNullOrEmpty(ownerValue))
+                        if (string.IsNullOrEmpty(ownerValue))
                             continue;
                         OwnerEmail = ownerValue;
                         ++i;
@@ -108,7 +108,7 @@ namespace Common.Client.Models
                         if (args.Length <= i + 1)
                             continue;
                         string folderNameValue = args[i + 1];
-                        if (folderNameValue == null || string.IsNullOrEmpty(folderNameValue))
+                        if (string.IsNullOrEmpty(folderNameValue))
                             continue;
                         FolderName = folderNameValue;
                         ++i;
@@ -127,16 +127,16 @@ namespace Common.Client.Models
                             continue;
                         string value = args[i + 1];
                         // A non-numeric value is left in place and parsed as the next switch.
-                        if (value == null || !int.TryParse(value, out int k))
+                        if (!int.TryParse(value, out int pid))
                             continue;
-                        this.WaitForPid = k;
+                        this.WaitForPid = pid;
                         ++i;
                         break;
                     case "-destinationfolder":
                         if (args.Length <= i + 1)
                             continue;
                         string folderPath = args[i + 1];
-                        if (folderPath == null || string.IsNullOrEmpty(folderPath))
+                        if (string.IsNullOrEmpty(folderPath))
                             continue;
                         this.UpdateDestinationFolder = folderPath;
                         ++i;
@@ -156,7 +156,7 @@ namespace Common.Client.Models
                         if (args.Length <= i + 1)
                             continue;
                         string idValue = args[i + 1];
-                        if (idValue == null || string.IsNullOrEmpty(idValue))
+                        if (string.IsNullOrEmpty(idValue))
                             continue;
                         this.IdToConnectTo = idValue;
                         ++i;
@@ -165,7 +165,7 @@ namespace Common.Client.Models
                         if (args.Length <= i + 1)
                             continue;
                         string pwdValue = args[i + 1];
-                        if (pwdValue == null || string.IsNullOrEmpty(pwdValue))
+                        if (string.IsNullOrEmpty(pwdValue))
                             continue;
                         this.PasswordToUseToConnectTo = pwdValue;
                         ++i;

@@ -199,7 +199,7 @@ namespace Common.Client.Models
 					log.Debug("No program argument provided.");
 					return false;
 				}
-				if (args.Length != 0 && args[0].StartsWith("/"))
+				if (args[0].StartsWith("/"))
 				{
 					log.Debug("Special argument detected - do not parse");
 					return false;
@@ -213,53 +213,53 @@ namespace Common.Client.Models
 				log.Debug("Received parameters: " + args[0]);
 				// Assumes args[0] begins with the scheme and cuts by length only. A shorter string
 				// throws and the parse returns false.
-				string[] array = args[0].Substring("remotesupport://".Length).Split('/');
-				if (array.Length != 3 && array.Length != 5)
+				string[] parts = args[0].Substring("remotesupport://".Length).Split('/');
+				if (parts.Length != 3 && parts.Length != 5)
 				{
-					log.Debug("Provided parameters length is unexpected: " + array.Length);
+					log.Debug("Provided parameters length is unexpected: " + parts.Length);
 					return false;
 				}
-				if (string.IsNullOrEmpty(array[0]))
+				if (string.IsNullOrEmpty(parts[0]))
 				{
 					log.Debug("Provided relay URL is null or empty");
 					return false;
 				}
-				if (string.IsNullOrEmpty(array[1]))
+				if (string.IsNullOrEmpty(parts[1]))
 				{
 					log.Debug("Provided connection type is null or empty");
 					return false;
 				}
-				if (string.IsNullOrEmpty(array[2]))
+				if (string.IsNullOrEmpty(parts[2]))
 				{
 					log.Debug("Provided room ID is null or empty");
 					return false;
 				}
-				string[] array2 = array[0].Split(':');
+				string[] hostAndPort = parts[0].Split(':');
 				// Example: "relay:8443" gives host "relay" and port 8443. "relay:x" keeps the
 				// whole text as the host and port 443.
-				if (array2.Length.Equals(2) && int.TryParse(array2[1], out int result))
+				if (hostAndPort.Length == 2 && int.TryParse(hostAndPort[1], out int result))
 				{
 					// Writes the fields directly, skipping the setter checks and logging. Earlier
 					// checks have already rejected empty parts.
-					info.relayHostname = array2[0];
+					info.relayHostname = hostAndPort[0];
 					info.port = result;
 				}
 				else
 				{
-					info.relayHostname = array[0];
+					info.relayHostname = parts[0];
 				}
-				if (array.Length > 3 && !string.IsNullOrEmpty(array[3]) && int.TryParse(array[3], out result))
+				if (parts.Length > 3 && !string.IsNullOrEmpty(parts[3]) && int.TryParse(parts[3], out result))
 				{
 					info.userId = result;
 				}
-				info.role = GetRole(array[1]);
+				info.role = GetRole(parts[1]);
 				if (ConnectionRole.UnattendedSharer.Equals(info.role))
 				{
 					// The display name becomes the machine name plus the session id. This replaces
 					// any name taken from args[1].
-					info.DisplayName = $"{computerName}" + '#' + Process.GetCurrentProcess().SessionId;
+					info.DisplayName = $"{computerName}#{Process.GetCurrentProcess().SessionId}";
 				}
-				info.roomId = array[2];
+				info.roomId = parts[2];
 				log.Debug("Parsed Relay Hostname: " + info.relayHostname);
 				log.Debug("Parsed Role: " + Enum.GetName(typeof(ConnectionRole), info.role));
 				log.Debug("Parsed Room ID: " + info.roomId);
