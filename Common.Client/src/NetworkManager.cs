@@ -97,10 +97,9 @@ namespace Common.Client
             catch (IOException e)
             {
                 log.Error("An error occured while authenticating client", e);
-                if (e.InnerException != null && e.InnerException is SocketException)
+                if (e.InnerException is SocketException se)
                 {
-                    var se = e.InnerException as SocketException;
-                    log.Error($"This is the inner exception", se);
+                    log.Error("This is the inner exception", se);
                 }
             }
 
@@ -130,8 +129,8 @@ namespace Common.Client
             {
                 statusMessageDisplayer.DisplayStatusMessage(Lang.Translate("V1", "PleaseWaitUntilAScreenIsShared"), null);
                 // Ask to see room users, to be informed if other users are already in room or join/leave the room later
-                GetRoomUsernamesMessage loginMessage = new GetRoomUsernamesMessage(GetRoomUsernamesReason.UpdateRoomUserList, null);
-                SendMessage(loginMessage);
+                GetRoomUsernamesMessage roomUsernamesRequest = new GetRoomUsernamesMessage(GetRoomUsernamesReason.UpdateRoomUserList, null);
+                SendMessage(roomUsernamesRequest);
             }
 
             // listening thread
