@@ -57,11 +57,6 @@ namespace CoreGraphics
         {
             return point.X >= X && point.X < X + Width && point.Y >= Y && point.Y < Y + Height;
         }
-
-        public static explicit operator CGRect(System.Drawing.Rectangle rectangle)
-        {
-            return new CGRect(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
-        }
     }
 
     public class CGColorSpace

@@ -60,7 +60,7 @@ namespace Common.Client.Mac.Helpers
                 var sleepTime = 1000/Settings.VideoSettings.Framerate - elapsedMs;
                 if (sleepTime < 0) sleepTime = 0;
                 // A capture that overran its budget is rescheduled with no delay.
-                captureTimer?.Change((int)sleepTime, Timeout.Infinite);
+                captureTimer?.Change(sleepTime, Timeout.Infinite);
             }
         }
     }

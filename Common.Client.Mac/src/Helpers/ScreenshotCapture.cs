@@ -40,7 +40,7 @@ namespace Common.Client.Mac.Helpers
                     ctxt.InterpolationQuality = CGInterpolationQuality.High;
                     try
                     {
-                        ctxt.DrawImage((CGRect)new System.Drawing.Rectangle(0,0,(int) size.Width, (int) size.Height), image);
+                        ctxt.DrawImage(new CGRect(0, 0, size.Width, size.Height), image);
                         CGImage scaled = ctxt.ToImage();
                         image.Dispose();
                         image = scaled;

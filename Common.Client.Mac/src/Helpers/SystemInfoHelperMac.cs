@@ -48,7 +48,7 @@ namespace Common.Client.Mac.Helpers
 
         public string GetMachineName()
         {
-            return System.Environment.MachineName;
+            return Environment.MachineName;
         }
 
         public string GetUsername()

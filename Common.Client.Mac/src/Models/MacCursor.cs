@@ -36,10 +36,10 @@ namespace Common.Client.Mac.Models
                 var bytesPerRow = width * bytesPerPixel;
 
                 var cgrect = new CGRect(new CGPoint(0f, 0.0f), new CGSize(cursorImage.Size.Width, cursorImage.Size.Height));
-                CGImage dummyImage = cursorImage.AsCGImage(ref cgrect, null, null);
+                CGImage cgCursorImage = cursorImage.AsCGImage(ref cgrect, null, null);
 
                 // Set up bitmap context
-                if (dummyImage == null)
+                if (cgCursorImage == null)
                 {
                     return;
                 }
@@ -49,12 +49,12 @@ namespace Common.Client.Mac.Models
                            height,
                            bitsPerComponent,
                            bytesPerRow,
-                           dummyImage.ColorSpace,
-                           dummyImage.BitmapInfo))
+                           cgCursorImage.ColorSpace,
+                           cgCursorImage.BitmapInfo))
                 {
                     try
                     {
-                        ctxt.DrawImage(cgrect, dummyImage);
+                        ctxt.DrawImage(cgrect, cgCursorImage);
                         // Redrawing into a fresh bitmap detaches the image from the system cursor
                         // object.
                         Image = new NSImage(ctxt.ToImage(), new CGSize(width, height));
